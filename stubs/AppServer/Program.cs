@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -224,6 +225,15 @@ namespace AppServer
         }
     }
 
+    // El TcpChannelListener de Mono recorre sus canales aceptados sin cuidarse de uno que se está cerrando,
+    // y entonces pierde la conexión nueva: esta colección no guarda ninguno.
+    class CanalesSinGuardar : SynchronizedCollection<IDuplexSessionChannel>
+    {
+        protected override void InsertItem(int index, IDuplexSessionChannel item)
+        {
+        }
+    }
+
     static class Program
     {
         static void Main(string[] args)
@@ -250,6 +260,10 @@ namespace AppServer
             }
             host.Description.Behaviors.Add(new ManejadorDeFallas());
             host.Open();
+            const BindingFlags privado = BindingFlags.NonPublic | BindingFlags.Instance;
+            object escucha = host.ChannelDispatchers[0].Listener;
+            escucha = escucha.GetType().GetField("inner_listener", privado).GetValue(escucha);
+            escucha.GetType().GetField("accepted_channels", privado).SetValue(escucha, new CanalesSinGuardar());
             Console.WriteLine("Escuchando en " + direccion);
             Thread.Sleep(Timeout.Infinite);
         }
