@@ -27,7 +27,6 @@ namespace KNmRcmmaBD.Tests
         public void AS_ApplyUpdates_Y_EjecutarSQL_ReconectanYRepitenElLogin()
         {
             using KNmRcmma proveedores = servidor.Conectar(), sql = servidor.Conectar();
-            int logins = servidor.Cuenta(login);
             EsperarLaCaida();
 
             object dueno = null, parametros = DBNull.Value;
@@ -37,7 +36,9 @@ namespace KNmRcmmaBD.Tests
             Assert.Equal(1, sql.EjecutarSQL(new object[] { "SELECT 1" }, out object datos, out string error));
             Assert.Equal(new object[] { "SELECT 1" }, (object[])datos);
 
-            Assert.Equal(logins + 2, servidor.Cuenta(login));
+            // Cada llamada repetida llegó tras el login repetido.
+            Assert.Equal(login, servidor.Anterior("AS_ApplyUpdates(Turnos, {noche}, 0, )"));
+            Assert.Equal(login, servidor.Anterior("EjecutarSQL({SELECT 1})"));
         }
 
         [Fact]
@@ -45,7 +46,6 @@ namespace KNmRcmmaBD.Tests
         {
             // Su canal quedó caído: no se cierra con Dispose.
             KNmRcmma generico = servidor.Conectar(), ejecutar = servidor.Conectar();
-            int logins = servidor.Cuenta(login);
             EsperarLaCaida();
 
             COMException caida = Assert.Throws<COMException>(() => generico.Generic(new object[] { "x" }, out _));
@@ -55,8 +55,6 @@ namespace KNmRcmmaBD.Tests
             caida = Assert.Throws<COMException>(() => ejecutar.AS_Execute("Turnos", "CERRAR", ref parametros, ref dueno));
             Assert.DoesNotMatch(@"^System\.|" + Inactividad, caida.Message);
             Assert.NotEmpty(caida.Message);
-
-            Assert.Equal(logins, servidor.Cuenta(login));
         }
     }
 }

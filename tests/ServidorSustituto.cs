@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
-using KNmRcmmaBD;
 using Xunit;
 
 namespace KNmRcmmaBD.Tests
@@ -34,16 +33,11 @@ namespace KNmRcmmaBD.Tests
 
         protected ServidorSustituto(int inactividad)
         {
-            ProcessStartInfo inicio = new ProcessStartInfo("mono")
+            ProcessStartInfo inicio = new ProcessStartInfo("mono", new[] { Programa, Direccion, Servicio, Usuario, Clave, inactividad.ToString() })
             {
                 WorkingDirectory = Carpeta,
                 RedirectStandardOutput = true,
-                UseShellExecute = false,
             };
-            foreach (string argumento in new[] { Programa, Direccion, Servicio, Usuario, Clave, inactividad.ToString() })
-            {
-                inicio.ArgumentList.Add(argumento);
-            }
             proceso = new Process { StartInfo = inicio };
             proceso.OutputDataReceived += (_, e) => { if (e.Data != null) lock (lineas) lineas.Add(e.Data); };
             proceso.Start();
@@ -75,15 +69,17 @@ namespace KNmRcmmaBD.Tests
         {
             for (int intento = 0; intento < 150 && !proceso.HasExited; intento++)
             {
-                if (Cuenta(linea) > 0) return true;
+                lock (lineas) if (lineas.Contains(linea)) return true;
                 Thread.Sleep(100);
             }
-            return Cuenta(linea) > 0;
+            return false;
         }
 
-        public int Cuenta(string linea)
+        /// <summary>Espera la línea dada y devuelve la que el servidor imprimió justo antes.</summary>
+        public string Anterior(string linea)
         {
-            lock (lineas) return lineas.FindAll(l => l == linea).Count;
+            Assert.True(Imprimio(linea), "El servidor no imprimió " + linea);
+            lock (lineas) return lineas[lineas.LastIndexOf(linea) - 1];
         }
 
         public void Dispose()
