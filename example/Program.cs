@@ -35,4 +35,4 @@ servidor.Dispose();
 return 0;
 
 static string Texto(object valor) =>
-    valor is object[] arreglo ? "{" + string.Join(", ", Array.ConvertAll(arreglo, Texto)) + "}" : Convert.ToString(valor);
+    valor is object[] arreglo ? "{" + string.Join(", ", Array.ConvertAll(arreglo, Texto)) + "}" : valor is DBNull ? "DBNull" : Convert.ToString(valor);
