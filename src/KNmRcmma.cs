@@ -65,13 +65,17 @@ namespace KNmRcmmaBD
 
         /// <summary>
         /// Every call goes through the channel created here, so this must be called before any
-        /// other member. The channel this replaces is not closed here.
+        /// other member. The channel this replaces is aborted, since a reconnect replaces a broken one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)(com)).Abort();
+            }
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRcmmaWCF>(valueA, valueB).Channel;
         }
 
@@ -96,7 +100,15 @@ namespace KNmRcmmaBD
                 }
                 else
                 {
-                    ((System.ServiceModel.ICommunicationObject)((System.ServiceModel.IClientChannel)(com))).Close();
+                    try
+                    {
+                        ((System.ServiceModel.ICommunicationObject)((System.ServiceModel.IClientChannel)(com))).Close();
+                    }
+                    catch (System.ServiceModel.CommunicationException)
+                    {
+                        // A session the server dropped can leave the channel Opened, and then Close throws.
+                        ((System.ServiceModel.IClientChannel)(com)).Abort();
+                    }
                 }
             }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using Xunit;
 using static KNmRcmmaBD.Tests.ServidorSustituto;
@@ -25,9 +26,13 @@ namespace KNmRcmmaBD.Tests
             Assert.Equal(1, cliente.ProgramLogin(new object[] { Usuario, "otra" }, out object datos, out string error));
             Assert.Equal("Usuario o contraseña no válidos", error);
 
+            // Otro Set_Appserver reemplaza el canal sin dejar abierta la conexión anterior.
+            cliente.Set_Appserver(servidor.Direccion, Servicio);
             Assert.Equal(0, cliente.ProgramLogin(new object[] { Usuario, Clave }, out datos, out error));
             Assert.Equal(new object[] { Usuario }, (object[])datos);
             Assert.Equal("", error);
+            Assert.Single(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
+                conexion => conexion.State == TcpState.Established && conexion.RemoteEndPoint.ToString() == servidor.Direccion);
         }
 
         [Fact]

@@ -44,8 +44,7 @@ namespace KNmRcmmaBD.Tests
         [Fact]
         public void Generic_Y_AS_Execute_InformanLaCaidaSinReintentar()
         {
-            // Su canal quedó caído: no se cierra con Dispose.
-            KNmRcmma generico = servidor.Conectar(), ejecutar = servidor.Conectar();
+            using KNmRcmma generico = servidor.Conectar(), ejecutar = servidor.Conectar();
             EsperarLaCaida();
 
             COMException caida = Assert.Throws<COMException>(() => generico.Generic(new object[] { "x" }, out _));
