@@ -14,7 +14,7 @@ namespace KNmRcmmaBD
         /// This must be the first call. It sets the server endpoint values that every other member
         /// and each reconnect depend on.
         /// </summary>
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pStServidor, String pStServicio);
 
         /// <summary>
         /// Realiza un inicio de sesión en el programa.

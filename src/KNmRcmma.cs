@@ -27,11 +27,11 @@ namespace KNmRcmmaBD
         Object  g_data_out;
         String g_Txterror ;
         /// <summary>
-        /// g_valueA and g_valueB keep the Set_Appserver arguments so InicializaServer can rebuild
+        /// g_servidor and g_servicio keep the Set_Appserver arguments so InicializaServer can rebuild
         /// the channel with the same values.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_servicio;
         /// <summary>
         /// This text is appended to the exception type name when a timeout or connection drop is
         /// reported to the caller without a retry.
@@ -53,7 +53,7 @@ namespace KNmRcmmaBD
         private void InicializaServer()
         {
             //Re-initialize the appserver connection
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             //Re-login
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror)== 1)
             {
@@ -67,16 +67,16 @@ namespace KNmRcmmaBD
         /// Every call goes through the channel created here, so this must be called before any
         /// other member. The channel this replaces is aborted, since a reconnect replaces a broken one.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_servicio = pStServicio;
 
             if (com != null)
             {
                 ((System.ServiceModel.IClientChannel)(com)).Abort();
             }
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRcmmaWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRcmmaWCF>(pStServidor, pStServicio).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
