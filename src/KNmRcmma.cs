@@ -102,7 +102,7 @@ namespace KNmRcmmaBD
                 {
                     try
                     {
-                        ((System.ServiceModel.ICommunicationObject)((System.ServiceModel.IClientChannel)(com))).Close();
+                        ((System.ServiceModel.IClientChannel)(com)).Close();
                     }
                     catch (System.ServiceModel.CommunicationException)
                     {
@@ -453,10 +453,9 @@ namespace KNmRcmmaBD
                 g_data_in = p_data_in;
                 // p_data_in must be an object[]. Any other type falls to the final catch as a
                 // COMException.
-                object[] pack_in = (object[])p_data_in;
                 object [] pack_out;
 
-                int returnVal = com.ProgramLogin(pack_in , out pack_out, out p_txtError);
+                int returnVal = com.ProgramLogin((object[])p_data_in, out pack_out, out p_txtError);
 
                 p_data_out = pack_out;
               
@@ -472,13 +471,13 @@ namespace KNmRcmmaBD
                 // On a dropped connection or timeout, this returns 0 with p_data_out set to the
                 // boxed integer 0 and the exception message in p_txtError. It does not throw.
                 p_data_out = 0;              
-                p_txtError = inactividad.Message.ToString();
+                p_txtError = inactividad.Message;
                 return 0;
             }
             catch (System.TimeoutException inactividad2 )
             {
                 p_data_out = 0;
-                p_txtError = inactividad2.Message.ToString();
+                p_txtError = inactividad2.Message;
                 return 0;
             }
             catch (Exception ex)
@@ -603,10 +602,9 @@ namespace KNmRcmmaBD
             {
                 // The cast runs inside the try block, so a value of the wrong type surfaces as a
                 // COMException built from the type name and message.
-                object[] pack = (object[])pArrPrograma;
                 object [] data;
 
-                com.BuscarPathProgramaArreglo(pack, pStParams, pStTipUsua, pStCodUsua, out data);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out data);
                 
                 pDataOUT = data;
             }
@@ -633,9 +631,7 @@ namespace KNmRcmmaBD
         {
             try
             {
-                object[] pack = (object[])pDataIN;
-                
-                return com.GenerarRMT(pack);
+                return com.GenerarRMT((object[])pDataIN);
 
 
             }
@@ -663,9 +659,7 @@ namespace KNmRcmmaBD
 
             try
             {
-                object[] pack = (object[])pDataIN;
-
-                 com.AsignaEmpresa(pack);
+                 com.AsignaEmpresa((object[])pDataIN);
                 
                 
             }
