@@ -149,7 +149,7 @@ namespace KNmRcmmaBD
                 // Otherwise a server-side fault would start a reconnect and a second update.
                 throw new COMException(Ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException inactividad)
+            catch (System.ServiceModel.CommunicationException)
             {   
                 // ErrorCount and OwnerData are passed again to the retry, so a partial change made
                 // by the first attempt is carried into the second.
@@ -167,7 +167,7 @@ namespace KNmRcmmaBD
                     return objReturn2;
                 }
             }
-            catch (System.TimeoutException inactividad)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 object objReturn2;
@@ -243,7 +243,7 @@ namespace KNmRcmmaBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException inactividad)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 objReturn = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pack, ref OwnerData);
@@ -251,7 +251,7 @@ namespace KNmRcmmaBD
 
                 return objReturn;
             }
-            catch (System.TimeoutException inactividad)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 objReturn = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pack, ref OwnerData);
@@ -296,7 +296,7 @@ namespace KNmRcmmaBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException inactividad)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, data);
@@ -329,7 +329,7 @@ namespace KNmRcmmaBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException inactividad)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -360,7 +360,7 @@ namespace KNmRcmmaBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException inactividad)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -389,7 +389,7 @@ namespace KNmRcmmaBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException inactividad)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -701,7 +701,7 @@ namespace KNmRcmmaBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException inactividad)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 // The caller's packet is cast again for the retry. The retried call runs outside
@@ -712,7 +712,7 @@ namespace KNmRcmmaBD
                 pDataOUT = data;
                 return returnVal2;
             }
-            catch (System.TimeoutException inactividad2)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 pack = (object[])pDataIN;
